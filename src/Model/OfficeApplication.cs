@@ -188,4 +188,18 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 Categories.Length);
         }
     }
+
+    /// <summary>
+    /// Thrown for a category id that the application does not hold.
+    /// </summary>
+    public class InvalidCategoryException : ApplicationException
+    {
+        public string CategoryId { get; set; }
+
+        public InvalidCategoryException(string message, string categoryId)
+            : base(message)
+        {
+            CategoryId = categoryId;
+        }
+    }
 }
