@@ -93,6 +93,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
 
         void viewModel_LoadCompleted(object sender, EventArgs e)
         {
+            _viewModel.Start();
         }
 
         #endregion Public Methods and properties

@@ -220,8 +220,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             switch (propertyName)
             {
                 case "Label": error = IsStringMissing(Label) ? "Missing label field" : null; break;
-                case "Description": error = IsStringMissing(Description) ? "Missing label field" : null; break;
-                case "Author": error = IsStringMissing(Author) ? "Missing label field" : null; break;
+                case "Description": error = IsStringMissing(Description) ? "Missing description field" : null; break;
+                case "Author": error = IsStringMissing(Author) ? "Missing author field" : null; break;
             }
 
             return error;

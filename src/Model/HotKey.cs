@@ -709,8 +709,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             if (string.IsNullOrEmpty(target))
                 return false;
             
-            // Only the target is lower-cased. Contains is case-sensitive, so it finds only a
-            // filter that is already lower case.
+            // The target is lower-cased here and Contains lowers the filter too, so every option
+            // ignores case.
             target = target.ToLower();
 
             switch (searchOptions)
@@ -721,7 +721,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                     break;
 
                 case SearchOptions.Contains:
-                    if (target.Contains(filter)) 
+                    if (target.Contains(filter.ToLower())) 
                         return true;
                     break;
 

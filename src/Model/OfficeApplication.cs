@@ -171,7 +171,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             Category category = Array.Find<Category>(Categories, (c) => c.Id == categoryId);
             if (category == null)
                 throw new InvalidCategoryException("Invalid category", categoryId);
-            newKeystroke = category.AddNewHotKey(label, description, procedureName, officeVersion, parameter, execute, mutable, hotKey);
+            newKeystroke = category.AddNewHotKey(label, description, officeVersion, procedureName, parameter, execute, mutable, hotKey);
             // Raised only after the hot key has been added to its category.
             InvokeKeystrokeAdded(new KeystrokeAddedEventArgs(newKeystroke));
             return newKeystroke;
