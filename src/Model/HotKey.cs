@@ -562,8 +562,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 if (Key == Key.None)
                     return string.Empty;
                 
-                 // Built on first read and then cached. The setter does not clear the cache; only
-                 // AssignKeystrokeDetails does.
+                 // Built on first read and then cached. The setter does not clear the cache;
+                 // AssignKeystrokeDetails and DeleteKeystroke do.
                  if (string.IsNullOrEmpty(_hotKeyText))
                  {
                      string destinationKey = MapOutputKey(Key);
@@ -778,6 +778,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 UsesShiftKey = state.UsesShiftKey;
                 Key = state.Key;
                 Execute = state.Execute;
+                _hotKeyText = string.Empty;
                 found = (state != KeyState.InvalidState);
             }
             
