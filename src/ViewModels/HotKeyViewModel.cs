@@ -388,7 +388,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         {
             // Clears the model's state too, so the next save does not see this key as changed.
             _hotKey.ResetState();
-            _isDirty = false;
+            IsDirty = false;
         }
 
         /// <summary>
@@ -473,9 +473,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// </remarks>
         public void DeleteKeystroke()
         {
-            // The model reports whether anything was deleted; that result becomes the dirty flag
-            // and can clear it.
-            IsDirty = _hotKey.DeleteKeystroke();
+            // Restoring an earlier keystroke or clearing it is a change either way.
+            _hotKey.DeleteKeystroke();
+            IsDirty = true;
         }
     }
 }
