@@ -17,6 +17,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         private ObservableCollection<CategoryViewModel> _categories;
         private string _filter;
         private SearchOptions _searchOptions = SearchOptions.Contains;
+        private bool _dirtyBeforeRebuild;
         #endregion
 
         #region Public ctor(s)
@@ -75,14 +76,15 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         }
 
         /// <summary>
-        /// Gets a value indicating whether any category or hot key of this application changed.
+        /// Gets a value indicating whether any category or hot key of this application changed since
+        /// the last ResetState, including edits made before the categories were rebuilt.
         /// </summary>
         public bool IsDirty
         {
             get
             {
-                return _categories.Any(c => c.IsDirty || (c.FeaturedKeystroke != null && c.FeaturedKeystroke.IsDirty) ||
-                                            c.HotKeys.Any(h => h.IsDirty));
+                return _dirtyBeforeRebuild || _categories.Any(c => c.IsDirty || (c.FeaturedKeystroke != null && c.FeaturedKeystroke.IsDirty) ||
+                                                                 c.HotKeys.Any(h => h.IsDirty));
             }
         }
         #endregion
@@ -93,6 +95,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// </summary>
         public void ResetState()
         {
+            _dirtyBeforeRebuild = false;
             foreach (CategoryViewModel cvm in _categories)
             {
                 cvm.IsDirty = false;
@@ -115,6 +118,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         #region Private method(s)
         private void BuildCategories()
         {
+            _dirtyBeforeRebuild = _categories != null && IsDirty;
             _categories = new ObservableCollection<CategoryViewModel>(_application.Categories.Select(c => new CategoryViewModel(this, c)));
             OnPropertyChanged("Categories");
         }
