@@ -42,12 +42,14 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
         }
 
         [Fact]
-        public void FilterNarrowsTheHotKeysInAnyLetterCase()
+        public void FilterNarrowsTheHotKeysInAnyLetterCaseAndKeepsEditsDirty()
         {
             ApplicationViewModel excel = Load(SamplePath).Applications[0];
+            excel.Categories[1].HotKeys[0].AssignKeystrokeDetails(true, true, false, Key.Q);
 
             excel.Filter = "COPY";
             Assert.Equal(new[] { "Copy cells" }, excel.Categories.SelectMany(c => c.HotKeys).Select(h => h.Label));
+            Assert.True(excel.Parent.IsDirty);
 
             excel.Filter = string.Empty;
             Assert.Equal(4, excel.Categories.SelectMany(c => c.HotKeys).Count());

@@ -43,7 +43,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
         }
 
         [Fact]
-        public void DeleteKeystrokeRestoresTheEarlierKeystroke()
+        public void DeleteKeystrokeRestoresTheEarlierKeystrokeOrClearsIt()
         {
             var hotKey = new HotKeyViewModel(null, new HotKey { HotKeyText = "^a" });
 
@@ -57,6 +57,11 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
             hotKey.DeleteKeystroke();
             Assert.Equal("^a", hotKey.AbbreviatedHotKey);
             Assert.False(hotKey.Execute);
+
+            var unedited = new HotKeyViewModel(null, new HotKey { HotKeyText = "^d" });
+            unedited.DeleteKeystroke();
+            Assert.Empty(unedited.AbbreviatedHotKey);
+            Assert.True(unedited.IsDirty);
         }
     }
 }
