@@ -37,7 +37,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
             base.OnApplyTemplate();
 
             // The storyboard exists only after the template is applied. IsAnimating changes that
-            // come earlier find _storyboard null.
+            // come earlier are skipped, and the storyboard begins below when IsAnimating is set.
             _storyboard = new Storyboard();
             // The 10-second storyboard duration cuts off the child animation even though it
             // repeats forever.
@@ -49,7 +49,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                                            From = Colors.LightGray,
                                            To = Colors.DarkBlue,
                                            AutoReverse = true,
-                                           Duration = new Duration(new TimeSpan(0, 0, 0)),
+                                           Duration = new Duration(new TimeSpan(0, 0, 1)),
                                            RepeatBehavior = RepeatBehavior.Forever,
                                            FillBehavior = FillBehavior.Stop
                                        };
@@ -58,6 +58,8 @@ namespace Talrotro.OfficeTools.HotKeyManager
             Storyboard.SetTargetProperty(ca, new PropertyPath("Background.Color"));
             Storyboard.SetTarget(ca, this);
             _storyboard.Children.Add(ca);
+            if (IsAnimating)
+                _storyboard.Begin();
         }
 
         /// <summary>
@@ -86,7 +88,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
         private static void OnIsAnimatingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             AnimatedLabel self = d as AnimatedLabel;
-            if (self == null)
+            if (self == null || self._storyboard == null)
                 return;
 
             Boolean isAnimating = (Boolean)e.NewValue;

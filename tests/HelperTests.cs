@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using System.Windows;
 using Talrotro.OfficeTools.HotKeyManager.Converter;
 using Talrotro.OfficeTools.HotKeyManager.Model;
@@ -37,6 +39,28 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
             Assert.Equal(true, visible.Convert(Visibility.Visible, null, null, null));
             Assert.Equal(false, visible.Convert(Visibility.Hidden, null, null, null));
             Assert.Equal(false, visible.Convert(Visibility.Collapsed, null, null, null));
+        }
+
+        [Fact]
+        public void AnimatedLabelTakesIsAnimatingBeforeItsTemplateIsApplied()
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    var label = new AnimatedLabel { IsAnimating = true };
+                    label.IsAnimating = false;
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            Assert.Null(error);
         }
     }
 }
