@@ -27,6 +27,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
 
             foreach (HotKey hotKey in new[] { letter, named, comma })
                 Assert.True(hotKey.IsSameAs(hotKey.HotKeyText));
+
+            letter.HotKeyText = "^%x";
+            Assert.Equal("^%x", letter.HotKeyText);
         }
 
         [Fact]

@@ -562,8 +562,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 if (Key == Key.None)
                     return string.Empty;
                 
-                 // Built on first read and then cached. The setter does not clear the cache;
-                 // AssignKeystrokeDetails and DeleteKeystroke do.
+                 // Built on first read and then cached. The setter, AssignKeystrokeDetails and
+                 // DeleteKeystroke clear the cache.
                  if (string.IsNullOrEmpty(_hotKeyText))
                  {
                      string destinationKey = MapOutputKey(Key);
@@ -591,6 +591,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             set
             {
                 OriginalAbbreviatedKey = value;
+                _hotKeyText = string.Empty;
                 HotKey keystroke = KeystrokeFromAbbreviatedKey(value);
                 UsesAltKey = keystroke.UsesAltKey;
                 UsesControlKey = keystroke.UsesControlKey;
