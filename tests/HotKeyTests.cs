@@ -61,6 +61,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
             Assert.Equal("^a", hotKey.AbbreviatedHotKey);
             Assert.False(hotKey.Execute);
 
+            hotKey.Selected = true;
+            Assert.True(hotKey.Selected);
+
             var unedited = new HotKeyViewModel(null, new HotKey { HotKeyText = "^d" });
             unedited.DeleteKeystroke();
             Assert.Empty(unedited.AbbreviatedHotKey);

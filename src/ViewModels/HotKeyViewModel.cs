@@ -93,8 +93,6 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// </remarks>
         public bool Selected
         {
-            // Selected is always false after any assignment, because the true branch is followed
-            // by a reset.
             get { return _selected; }
             set
             {
@@ -103,8 +101,11 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
                     _selected = true;
                     OnPropertyChanged("Selected");
                 }
-                _selected = false;
-                OnPropertyChanged("Selected");
+                else
+                {
+                    _selected = false;
+                    OnPropertyChanged("Selected");
+                }
             }
         }
 
