@@ -38,9 +38,16 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
             Assert.True(model.HasLoadingErrors);
             Assert.Equal(2, model.LoadingErrors.Count(e => e.Contains("58E47AE2-F952-4C9F-8C64-D9F800A76B92")));
 
-            HotKeyManagerModel missing = HotKeyManagerModel.LoadFromXml(Path.Combine(Folder, "missing.xml"));
+            string missingPath = Path.Combine(Folder, "missing.xml");
+            HotKeyManagerModel missing = HotKeyManagerModel.LoadFromXml(missingPath);
             Assert.True(missing.HasLoadingErrors);
             Assert.Single(missing.LoadingErrors);
+            Assert.Equal(missingPath, missing.FilePath);
+
+            string broken = WriteSample("broken.xml", "</HotKeyManagerModel>", string.Empty);
+            HotKeyManagerModel fallback = HotKeyManagerModel.LoadFromXml(broken);
+            Assert.True(fallback.HasLoadingErrors);
+            Assert.Equal(broken, fallback.FilePath);
         }
 
         [Fact]

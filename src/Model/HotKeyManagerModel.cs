@@ -71,10 +71,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                         QuickLogger.LogError(x, MethodInfo.GetCurrentMethod().Name);
                         Console.WriteLine(Utils.GetExceptionText(x));
 
-                        // On a deserialization error the result is a Create() model with the five
-                        // default applications. Its FilePath is DefaultFilePath, not filePath, so
-                        // a later Save() writes to the default location.
-                        hkm = Create();
+                        // On a deserialization error the result is a Create(filePath) model with
+                        // the five default applications, so a later Save() writes to filePath.
+                        hkm = Create(filePath);
                         hkm.LoadingErrors.Add(string.Format("ERROR: Loading Hot Key Manager configuration file {0}. The specific error was: {1}", filePath, x.Message));
                         hkm.HasLoadingErrors = true;
                     }
@@ -136,7 +135,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             {
                 // Covers errors from opening the file and from the checks above, for example a
                 // null Categories array.
-                hkm = Create();
+                hkm = Create(filePath);
                 hkm.LoadingErrors.Add(string.Format("ERROR: Loading Hot Key Manager configuration file {0}. The specific error was: {1}", filePath, x.Message));
                 hkm.HasLoadingErrors = true;
             }
@@ -277,7 +276,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 if (hklm.Key == null)
                     return string.Empty;
 
-                string path = hklm.Key.GetValue(PathNameRegistryValue) as string;
+                string path = hklm.Key.GetValue(valueName) as string;
 
                 if (string.IsNullOrEmpty(path))
                     path = PathNameDefaultValue;
