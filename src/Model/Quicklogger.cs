@@ -124,7 +124,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// </summary>
         public static string LogError(string message, string source)
         {
-            var logLine = string.Empty;
+            var logLine = message;
             try
             {
                 var logger  = new QuickLogger();
