@@ -42,9 +42,10 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
         }
 
         [Fact]
-        public void FilterNarrowsTheHotKeysInAnyLetterCaseAndKeepsEditsDirty()
+        public void FilterNarrowsTheHotKeysInAnyLetterCaseAndKeepsEditsDirtyUntilAReload()
         {
-            ApplicationViewModel excel = Load(SamplePath).Applications[0];
+            HotKeyManagerViewModel viewModel = Load(SamplePath);
+            ApplicationViewModel excel = viewModel.Applications[0];
             excel.Categories[1].HotKeys[0].AssignKeystrokeDetails(true, true, false, Key.Q);
 
             excel.Filter = "COPY";
@@ -53,6 +54,14 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
 
             excel.Filter = string.Empty;
             Assert.Equal(4, excel.Categories.SelectMany(c => c.HotKeys).Count());
+
+            var reloaded = new ManualResetEventSlim();
+            viewModel.LoadCompleted += (sender, e) => reloaded.Set();
+            viewModel.ReloadCommand.Execute(null);
+            viewModel.ReloadCommand.Execute(null);
+            Assert.True(reloaded.Wait(30000));
+            Assert.False(viewModel.IsDirty);
+            Assert.True(viewModel.Applications[0].Categories[1].HotKeys[0].Matches(true, true, false, Key.P));
         }
 
         [Fact]

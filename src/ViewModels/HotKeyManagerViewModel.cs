@@ -168,8 +168,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         private bool CanExecuteReload(object param)
         {
             // Reload queried after each update to any category's hotkeys. This allows users to
-            // save and reload afterwards.
-            return IsDirty && HasNoLoadingErrors;
+            // save and reload afterwards, but not while a load is still running.
+            return IsDirty && HasNoLoadingErrors && !_backgroundWorker.IsBusy;
         }
 
         /// <summary>
@@ -592,8 +592,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
             // Commands are rebuilt on every load and reload, replacing the instances bound before.
             InitializeCommands();
             InitializeBackgroundWorker();
-            // Runs on a worker thread; a reload requested while the worker is still busy throws
-            // from RunWorkerAsync.
+            // Runs on a worker thread; CanExecuteReload refuses a reload while the worker is still
+            // busy.
             _backgroundWorker.RunWorkerAsync(filePath);
         }
 
