@@ -188,16 +188,15 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
             {
                 try
                 {
-                    // Update preferences so that hot keys will either be enabled or disabled
-                    PreferencesManager.Instance.Preferences.Globals.UseHotkeys = UseHotKeys ? "True" : "False";
-                    // Preferences are written before the hot key file; if the model save throws,
-                    // the preference change is already persisted and only a log entry records the
-                    // failure.
-                    PreferencesManager.Instance.SavePreferences();
-
                     // Save any dirty keystrokes to file
                     if (ManagerModel != null)
                         ManagerModel.Save();
+
+                    // Update preferences so that hot keys will either be enabled or disabled
+                    PreferencesManager.Instance.Preferences.Globals.UseHotkeys = UseHotKeys ? "True" : "False";
+                    // Preferences are written after the hot key file, so a failed model save
+                    // leaves both as they were and the user is told.
+                    PreferencesManager.Instance.SavePreferences();
 
                     // Each application's ViewModel will reset state
                     if (_applications != null)
@@ -211,6 +210,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
                 catch (Exception ex)
                 {
                     QuickLogger.LogError(ex, MethodBase.GetCurrentMethod().Name);
+                    MessageBox.Show(String.Format("ERROR: Save process failed; specific error is: {0}", ex.Message));
                 }
             }
         }
