@@ -79,6 +79,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Tests
             Assert.DoesNotContain("Copy selection", File.ReadAllText(SamplePath));
             Assert.Equal("Success", viewModel.ImportHotkeys(renamed));
             Assert.Contains("Copy selection", File.ReadAllText(SamplePath));
+            Assert.Equal(SamplePath, viewModel.FilePath);
+            Assert.Equal("Copy selection", viewModel.Applications[0].Categories[0].HotKeys[0].Label);
         }
 
         /// <summary>

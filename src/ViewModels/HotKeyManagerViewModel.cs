@@ -432,6 +432,12 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
                         // Save the imported data to the current configuration file path
                         this.ManagerModel.Save(currFilePath);
 
+                        // Read it back so the model, its path and the view models all match
+                        CollectionTransfer transfer = DoWork(currFilePath);
+                        this.ManagerModel = transfer.Model;
+                        this.Applications = transfer.Applications;
+                        this.SupportedVersions = transfer.SupportedVersions;
+
                         // Update initialization parameters: refresh everything here
                         OnPropertyChanged(String.Empty);
                     }
