@@ -19,8 +19,8 @@ namespace Talrotro.OfficeTools.HotKeyManager
         {
             InitializeComponent();
             // The handlers are static, so Dispose detaches exactly the delegates attached here.
-            keystrokeCatpureBox.KeystrokeEntered += KeystrokeEnteredHandler;
-            keystrokeCatpureBox.KeystrokeDeleted += KeystrokeDeletedHandler;
+            keystrokeCaptureBox.KeystrokeEntered += KeystrokeEnteredHandler;
+            keystrokeCaptureBox.KeystrokeDeleted += KeystrokeDeletedHandler;
         }
         #endregion Constructors
 
@@ -65,13 +65,13 @@ namespace Talrotro.OfficeTools.HotKeyManager
 
                 // look for a dupe and allow the user to make change
                 string label;
-                string source;
-                string originalHotKey;
-                string nameAttribute;
+                string category;
+                string application;
+                string author;
                 // The duplicate search starts from the grandparent of this hot key's view model.
                 HotKeyViewModel dupeViewModel = eventArgs.HotKeyViewModel.Parent.Parent.FindDuplicateKeystroke(
-                    usesControl, usesAlt, usesShift, key, out source, out label, out originalHotKey,
-                    out nameAttribute);
+                    usesControl, usesAlt, usesShift, key, out category, out label, out application,
+                    out author);
 
                 if (dupeViewModel != null)
                 {
@@ -82,7 +82,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                         HotKeyViewModel changedViewModel = new HotKeyViewModel(usesControl, usesAlt, usesShift, key);
                         bool yesClicked = MessagePanel.Show(FindAncestorOfType<Window>(sender as DependencyObject),
                             "Duplicate hot key", changedViewModel.HotKeyForDisplay,
-                            nameAttribute, source, label, eventArgs.HotKeyViewModel.Label);
+                            author, category, label, eventArgs.HotKeyViewModel.Label);
 
                         if (yesClicked)
                         {
@@ -134,8 +134,8 @@ namespace Talrotro.OfficeTools.HotKeyManager
         #region Destructors
         public void Dispose()
         {
-            keystrokeCatpureBox.KeystrokeEntered -= KeystrokeEnteredHandler;
-            keystrokeCatpureBox.KeystrokeDeleted -= KeystrokeDeletedHandler;
+            keystrokeCaptureBox.KeystrokeEntered -= KeystrokeEnteredHandler;
+            keystrokeCaptureBox.KeystrokeDeleted -= KeystrokeDeletedHandler;
         }
         #endregion Destructors
     }
