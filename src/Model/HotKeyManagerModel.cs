@@ -2,7 +2,6 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
 {
     using System;
     using System.Collections.Generic;
-    using System.Diagnostics;
     using System.IO;
     using System.Reflection;
     using System.Xml.Serialization;
@@ -38,9 +37,6 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// <returns>HotKeyManagerModel, possibly invalid. Check HotKeyManagerModel.LoadingErrors collection for validity.</returns>
         public static HotKeyManagerModel LoadFromXml(string filePath)
         {
-            // Elapsed time is measured but not reported anywhere.
-            Stopwatch watch = Stopwatch.StartNew();
-
             // HotKey.ParsingErrors is static and shared across loads. Clearing it here means it
             // holds only the errors from this load.
             HotKey.ParsingErrors.Clear();
@@ -148,8 +144,6 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                     hkm.HookEvents();
                 }
             }
-
-            watch.Stop();
 
             return hkm;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,19 +23,19 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// <summary>
         /// A reference to the underlying data model for this view model.
         /// </summary>
-        private HotKeyManagerModel _Model;
+        private HotKeyManagerModel _model;
         private HotKeyManagerModel ManagerModel
         {
             get
             {
                 // Reads and writes are locked on this instance because the model is set from the
                 // worker's completion path and read from command handlers.
-                HotKeyManagerModel local; lock (this) { local = _Model; } return local;
+                lock (this) { return _model; }
             }
 
             set
             {
-                lock (this) { _Model = value; }
+                lock (this) { _model = value; }
             }
         }
 
@@ -164,7 +163,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// <summary>
         /// Determines whether reload is permitted.
         /// </summary>
-        /// /// <param name="param">Not used.</param>
+        /// <param name="param">Not used.</param>
         private bool CanExecuteReload(object param)
         {
             // Reload queried after each update to any category's hotkeys. This allows users to
@@ -218,7 +217,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// <summary>
         /// Determines whether save is permitted.
         /// </summary>
-        /// /// <param name="param">Not used.</param>
+        /// <param name="param">Not used.</param>
         private bool CanExecuteSave(object param)
         {
             return true;
@@ -240,7 +239,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// <summary>
         /// Determines whether stop is permitted.
         /// </summary>
-        /// /// <param name="param">Not used.</param>
+        /// <param name="param">Not used.</param>
         private bool CanExecuteStop(object param)
         {
             return true;
@@ -685,8 +684,6 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// </remarks>
         private CollectionTransfer DoWork(string filePath)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-
             HotKeyManagerModel model;
             if (String.IsNullOrEmpty(filePath))
                 model = HotKeyManagerModel.LoadFromXml();
@@ -717,17 +714,12 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
                 }
             }
 
-            CollectionTransfer cvm = new CollectionTransfer()
+            return new CollectionTransfer()
             {
                 Model = model,
                 Applications = applications,
                 SupportedVersions = supportedVersions
             };
-
-            // The elapsed time is measured but not used.
-            watch.Stop();
-
-            return cvm;
         }
         #endregion
     }

@@ -96,16 +96,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
             get { return _selected; }
             set
             {
-                if (value)
-                {
-                    _selected = true;
-                    OnPropertyChanged("Selected");
-                }
-                else
-                {
-                    _selected = false;
-                    OnPropertyChanged("Selected");
-                }
+                _selected = value;
+                OnPropertyChanged("Selected");
             }
         }
 
@@ -358,7 +350,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         }
         #endregion
 
-        #region Pubilc method(s)
+        #region Public method(s)
         /// <summary>
         /// Marks this object for deletion by clearing out hot key data.
         /// </summary>
