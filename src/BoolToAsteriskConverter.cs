@@ -21,7 +21,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                 return false;
 
             if (value is string)
-                return ((string)value == "*" ? true : false);
+                return (string)value == "*";
                 
             return false;
         }

@@ -12,8 +12,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var val = (Visibility)value;
-            return val == Visibility.Visible ? true : false;
+            return (Visibility)value == Visibility.Visible;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -38,7 +38,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// <summary>
         /// Builds a sample category with a new GUID Id, and uses name for both Label and
         /// Description. Each of the four flags passed per keystroke is drawn separately, since
-        /// _r.Next(0, 2) returns 0 or 1 with equal chance.
+        /// _random.Next(0, 2) returns 0 or 1 with equal chance.
         /// </summary>
         public static Category MakeRandomCategory(string author, string name, int nKeystrokes, bool hasFeaturedKeystroke)
         {
@@ -58,12 +58,12 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             int i = 0;
             for (; i < nKeystrokes; ++i)
             {
-                hotKeys.Add(HotKey.MakeRandomKeystroke("Key " + (i + 1), "Key " + (i + 1) + " description", _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, GetRandomKey()));
+                hotKeys.Add(HotKey.MakeRandomKeystroke("Key " + (i + 1), "Key " + (i + 1) + " description", _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, GetRandomKey()));
             }
 
             if (hasFeaturedKeystroke)
             {
-                hotKeys.Add(HotKey.MakeRandomKeystroke("Key " + (i + 1), "Key " + (i + 1) + " description, featured", _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, _r.Next(0, 2) == 0 ? false : true, GetRandomKey(), true));
+                hotKeys.Add(HotKey.MakeRandomKeystroke("Key " + (i + 1), "Key " + (i + 1) + " description, featured", _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, _random.Next(0, 2) != 0, GetRandomKey(), true));
             }
 
             category.HotKeys = hotKeys;
@@ -77,7 +77,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// </summary>
         private static Key GetRandomKey()
         {
-            return (Key)Enum.Parse(typeof(Key), HotKey.AllowedKeys[_r.Next(0, HotKey.AllowedKeys.Length)]);
+            return (Key)Enum.Parse(typeof(Key), HotKey.AllowedKeys[_random.Next(0, HotKey.AllowedKeys.Length)]);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         public bool HasFeaturedKeystroke
         {
             // True when at least one keystroke has HotKeyType.Featured.
-            get { return (HotKey)FeaturedHotKey != null; }
+            get { return FeaturedHotKey != null; }
         }
 
         [XmlIgnore]
@@ -300,7 +300,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// Seeded from DateTime ticks truncated to int. System.Random is not thread-safe, and this
         /// instance is shared by all sample-data calls.
         /// </summary>
-        private static Random _r = new Random((int)System.DateTime.Now.Ticks);
+        private static Random _random = new Random((int)System.DateTime.Now.Ticks);
 
         private static readonly string[] ValidatedProperties = { "Label", "Description", "Author" };
     }

@@ -50,13 +50,13 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// <summary>
         /// Same as the overload below with isFeatured false, giving a Regular entry.
         /// </summary>
-        public static HotKey MakeRandomKeystroke(string label, string description, bool Execute, 
+        public static HotKey MakeRandomKeystroke(string label, string description, bool execute, 
                              bool usesControlKey, bool usesAltKey, bool usesShiftKey, Key key)
         {
-            return MakeRandomKeystroke(label, description, Execute, usesControlKey, usesAltKey, usesShiftKey, key, false);
+            return MakeRandomKeystroke(label, description, execute, usesControlKey, usesAltKey, usesShiftKey, key, false);
         }
 
-        public static HotKey MakeRandomKeystroke(string label, string description, bool Execute, 
+        public static HotKey MakeRandomKeystroke(string label, string description, bool execute, 
                             bool usesControlKey, bool usesAltKey, bool usesShiftKey, Key key, bool isFeatured)
         {
             // A fresh GUID gives every generated entry a distinct Id, which satisfies the Id check
@@ -66,7 +66,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 Id = Guid.NewGuid().ToString(),
                 Label = label,
                 Description = description,
-                Execute = Execute,
+                Execute = execute,
                 UsesControlKey = usesControlKey,
                 UsesAltKey = usesAltKey,
                 UsesShiftKey = usesShiftKey,
@@ -622,8 +622,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
 
                 if (b.Length > 0) b.Append(PlusSignText);
                 b.Append(MapOutputKeyForDisplay(Key));
-                var result = b.ToString();
-                return result;
+                return b.ToString();
             }
 
         }
@@ -659,14 +658,12 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
 
         public KeyState GetKeyState(bool execute)
         {
-            var keyState = new KeyState(UsesControlKey, UsesAltKey, UsesShiftKey, Key, execute);
-            return keyState;
+            return new KeyState(UsesControlKey, UsesAltKey, UsesShiftKey, Key, execute);
         }
 
         public KeyState GetKeyState()
         {
-            var keyState = new KeyState(UsesControlKey, UsesAltKey, UsesShiftKey, Key, Execute);
-            return keyState;
+            return new KeyState(UsesControlKey, UsesAltKey, UsesShiftKey, Key, Execute);
         }
 
         /// <summary>

@@ -56,19 +56,17 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             var s = obj as KeyState;
             if (s == null) return false;
 
-            bool valuesMatch = ((s.Key == Key) && s.UsesAltKey == UsesAltKey &&
-                                s.UsesControlKey == UsesControlKey && s.UsesShiftKey == UsesShiftKey &&
-                                s.Execute == Execute);
-            return valuesMatch;
+            return ((s.Key == Key) && s.UsesAltKey == UsesAltKey &&
+                    s.UsesControlKey == UsesControlKey && s.UsesShiftKey == UsesShiftKey &&
+                    s.Execute == Execute);
         }
 
         public bool Equals(KeyState keyState)
         {
             if (keyState == null) return false;
-            bool valuesMatch = ((keyState.Key == Key) && keyState.UsesAltKey == UsesAltKey &&
-                                keyState.UsesControlKey == UsesControlKey && keyState.UsesShiftKey == UsesShiftKey &&
-                                keyState.Execute == Execute);
-            return valuesMatch;
+            return ((keyState.Key == Key) && keyState.UsesAltKey == UsesAltKey &&
+                    keyState.UsesControlKey == UsesControlKey && keyState.UsesShiftKey == UsesShiftKey &&
+                    keyState.Execute == Execute);
         }
         /// <summary>
         /// The object casts avoid calling this operator again, which would recurse without end.
@@ -88,11 +86,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             }
 
             // Return true if the fields match:
-            var valuesMatch = ((a.Key == b.Key) && a.UsesAltKey == b.UsesAltKey &&
-                      a.UsesControlKey == b.UsesControlKey && a.UsesShiftKey == b.UsesShiftKey && 
-                       a.Execute == b.Execute);
-
-            return valuesMatch;
+            return ((a.Key == b.Key) && a.UsesAltKey == b.UsesAltKey &&
+                    a.UsesControlKey == b.UsesControlKey && a.UsesShiftKey == b.UsesShiftKey &&
+                    a.Execute == b.Execute);
         }
 
         public static bool operator !=(KeyState a, KeyState b)

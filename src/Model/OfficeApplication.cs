@@ -151,8 +151,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             if (cat.HotKeys.Count > 0)
                 cat.HotKeys.Clear();
             // Removes every category with this id, not only the first one found.
-            List<Category> resized = Categories.Where(c => c.Id != id).ToList();
-            Categories = resized.ToArray();
+            Categories = Categories.Where(c => c.Id != id).ToArray();
             return true;
         }
 
@@ -166,12 +165,11 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             bool mutable,
             string hotKey)
         {
-            HotKey newKeystroke = null;
             // An unknown category id throws instead of creating a category.
             Category category = Array.Find<Category>(Categories, (c) => c.Id == categoryId);
             if (category == null)
                 throw new InvalidCategoryException("Invalid category", categoryId);
-            newKeystroke = category.AddNewHotKey(label, description, officeVersion, procedureName, parameter, execute, mutable, hotKey);
+            HotKey newKeystroke = category.AddNewHotKey(label, description, officeVersion, procedureName, parameter, execute, mutable, hotKey);
             // Raised only after the hot key has been added to its category.
             InvokeKeystrokeAdded(new KeystrokeAddedEventArgs(newKeystroke));
             return newKeystroke;

@@ -52,7 +52,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         public bool CanExecute(object parameter)
         {
             // With no predicate the command is always enabled.
-            return _canExecute == null ? true : _canExecute(parameter);
+            return _canExecute == null || _canExecute(parameter);
         }
 
         /// <summary>
