@@ -266,7 +266,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                 var dlg = new OpenFileDialog();
                 // The last-used folder lives under HKLM. The import is abandoned silently when the
                 // key cannot be opened.
-                using (IRegistryKey regKey = new TalrotroRegistryKey<HKeyLocalMachine>(@"Office Tools\Settings", false))
+                using (IRegistryKey regKey = new TalrotroRegistryKey<HKeyLocalMachine>(HotKeyManagerModel.OfficeToolsRegistryKey, false))
                 {
                     if (regKey.Key == null)
                         return;
@@ -314,7 +314,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
 
             try
             {
-                using (IRegistryKey regKey = new TalrotroRegistryKey<HKeyLocalMachine>(@"Office Tools\Settings", false))
+                using (IRegistryKey regKey = new TalrotroRegistryKey<HKeyLocalMachine>(HotKeyManagerModel.OfficeToolsRegistryKey, false))
                 {
                     if (regKey.Key == null)
                         return;

@@ -32,7 +32,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                 return s;
 
             List<string> words = new List<string>();
-            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+            StringBuilder stringBuilder = new StringBuilder();
             
             // skip the first character
             stringBuilder.Append(Char.ToUpper(s[0]));
@@ -41,7 +41,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                 if (Char.IsUpper(s[i]))
                 {
                     words.Add(stringBuilder.ToString());
-                    stringBuilder = new System.Text.StringBuilder();
+                    stringBuilder = new StringBuilder();
                     stringBuilder.Append(s[i]);
                 }
                 else
@@ -66,7 +66,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
         /// </summary>
         public static string Substring(this char[] arr, int position)
         {
-            var sb = new System.Text.StringBuilder();
+            var sb = new StringBuilder();
             if (arr != null && arr.Length > position)
             {
                 while (position < arr.Length)

@@ -300,7 +300,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// Seeded from DateTime ticks truncated to int. System.Random is not thread-safe, and this
         /// instance is shared by all sample-data calls.
         /// </summary>
-        private static Random _random = new Random((int)System.DateTime.Now.Ticks);
+        private static Random _random = new Random((int)DateTime.Now.Ticks);
 
         private static readonly string[] ValidatedProperties = { "Label", "Description", "Author" };
     }

@@ -254,8 +254,8 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 // When config migration is enabled, the file lives under the per-user
                 // LocalApplicationData folder. Otherwise the folder comes from the registry.
                 return ApiRegistrySettings.IsConfigMigrationEnabled
-                    ? System.IO.Path.Combine(
-                        System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData),
+                    ? Path.Combine(
+                        Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                         "Talrotro", "Office Tools", "PowerTools", ConfigurationFileName)
                     : Path.Combine(GetTalrotroRegistryValue(PathNameRegistryValue), ConfigurationFileName);
             }
