@@ -84,7 +84,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         public static KeyValidity ValidateKey(bool usesControl, bool usesAlt, bool usesShift, Key key)
         {
             var keyValidity = KeyValidity.Valid;
-            var keyIsValid = (key == Key.Up || key == Key.Down || key == Key.Left || key == Key.Right || key == Key.Tab);
+            var isArrowOrTabKey = (key == Key.Up || key == Key.Down || key == Key.Left || key == Key.Right || key == Key.Tab);
             var anySystemKeys = (usesControl || usesAlt || usesShift);
             // This reduces to "Ctrl or Alt is present"; the Shift term and anySystemKeys add
             // nothing further.
@@ -92,9 +92,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                                     (usesAlt || usesControl) && anySystemKeys;
             var shiftKeyAlone = usesShift && !(usesControl || usesAlt);
             if (shiftKeyAlone)
-                keyValidity = keyIsValid ? KeyValidity.Valid : KeyValidity.ShiftKeyByItself;
+                keyValidity = isArrowOrTabKey ? KeyValidity.Valid : KeyValidity.ShiftKeyByItself;
             else if (!validCombination)
-                keyValidity = keyIsValid ? KeyValidity.Valid : KeyValidity.MissingSystemKey;
+                keyValidity = isArrowOrTabKey ? KeyValidity.Valid : KeyValidity.MissingSystemKey;
 
             return keyValidity;
         }
@@ -348,7 +348,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
             // Arrow and Tab names may be used with Shift alone or with no modifier, so finding one
             // anywhere in the string relaxes the brace and modifier checks below. This matches
             // ValidateKey.
-            bool endOfKeystroke =
+            bool hasArrowOrTabName =
                     abbreviatedKey.Contains("{up}") || abbreviatedKey.Contains("{down}") ||
                         abbreviatedKey.Contains("{left}") || abbreviatedKey.Contains("{right}") || abbreviatedKey.Contains("{tab}");
 
@@ -378,7 +378,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                     {
                         // Unlike Alt, a trailing "+" or "^" is also taken as a key when an arrow
                         // or Tab name appears in the string.
-                        if ((hotKey.UsesAltKey || hotKey.UsesControlKey) || endOfKeystroke)
+                        if ((hotKey.UsesAltKey || hotKey.UsesControlKey) || hasArrowOrTabName)
                         {
                             hotKey.Key = ParseInputKey(new string(new[] {CharShift}));
                             return hotKey;
@@ -390,7 +390,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 {
                     if (i + 1 == chars.Length)
                     {
-                        if ((hotKey.UsesAltKey || hotKey.UsesControlKey) || endOfKeystroke)
+                        if ((hotKey.UsesAltKey || hotKey.UsesControlKey) || hasArrowOrTabName)
                         {
                             hotKey.Key = ParseInputKey(new string(new[] {CharCtrl}));
                             return hotKey;
@@ -404,7 +404,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                     // Braces are accepted only around arrow or Tab names. Any other brace is
                     // recorded as an error, but the parse is abandoned only when the brace is the
                     // first character.
-                    if (!endOfKeystroke)
+                    if (!hasArrowOrTabName)
                     {
                         errorCount += AddParsingError(QuickLogger.LogIf(i == 0,
                             string.Format("Unexpected opening curly brace found in keystroke {0}", abbreviatedKey), MethodBase.GetCurrentMethod().Name));
@@ -430,18 +430,18 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                     if (keyIdentifier != char.MinValue)
                         chars[i] = c = keyIdentifier;
 
-                    if (!endOfKeystroke)
+                    if (!hasArrowOrTabName)
                         errorCount += AddParsingError(QuickLogger.LogIf(hotKey.UsesShiftKey && !hotKey.UsesAltKey && !hotKey.UsesControlKey,
                              string.Format("Unable to combine character '{0}' with Shift key only; must specify Alt and/or Ctrl also", c),
                              MethodBase.GetCurrentMethod().Name));
 
-                    if (!endOfKeystroke)
+                    if (!hasArrowOrTabName)
                         errorCount += AddParsingError(QuickLogger.LogIf(!hotKey.UsesAltKey && !hotKey.UsesControlKey,
                         string.Format("Must have at least one system key combined with character '{0}'", c), MethodBase.GetCurrentMethod().Name));
 
                     // Without Ctrl or Alt the parse fails unless an arrow or Tab name appears; the
                     // errors have already been recorded above.
-                    if (!hotKey.UsesAltKey && !hotKey.UsesControlKey && !endOfKeystroke)
+                    if (!hotKey.UsesAltKey && !hotKey.UsesControlKey && !hasArrowOrTabName)
                         return Empty;
 
                     // We have some characters left over that should constitute our input key
@@ -795,9 +795,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         /// </summary>
         public void AssignKeystrokeDetails(bool usesControl, bool usesAlt, bool usesShift, Key key)
         {
-                KeyValidity keyIsValid = ValidateKey(usesControl, usesAlt, usesShift, key);
+                KeyValidity keyValidity = ValidateKey(usesControl, usesAlt, usesShift, key);
 
-                if (keyIsValid == KeyValidity.Valid)
+                if (keyValidity == KeyValidity.Valid)
                 {
                     // The previous state is pushed before the fields change, so one
                     // DeleteKeystroke goes back exactly one step.
@@ -813,7 +813,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
                 }
                 else
                 {
-                    switch (keyIsValid)
+                    switch (keyValidity)
                     {
                         case KeyValidity.InvalidKey:
                             throw new InvalidKeyException("Allowed keystrokes are A-Z and 0-9 combined with one or more system keys", KeyValidity.InvalidKey);

@@ -112,10 +112,9 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
 
         public static string LogIf(bool condition, string message, string source)
         {
-            var logLine = string.Empty;
             if (condition)
                 return LogError(message, source);
-            return logLine;
+            return string.Empty;
         }
 
         /// <summary>

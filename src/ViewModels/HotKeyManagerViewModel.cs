@@ -540,7 +540,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
                 // Outputs are overwritten as the search goes on and are valid only when a match is
                 // returned; on no match they are all cleared.
                 application = avm.Name;
-                if ((officeApp == null) || (officeApp != null && (avm == officeApp)))
+                if (officeApp == null || avm == officeApp)
                 {
                     foreach (CategoryViewModel cvm in avm.Categories)
                     {
