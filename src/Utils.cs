@@ -101,7 +101,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
 
         #endregion Helper Methods
 
-        #region Public Methods and Proprties
+        #region Public Methods and Properties
         /// <summary>
         /// True when the named mutex already exists. That includes the case where this process
         /// holds it in _globalMutex, which ManagerStopping relies on.
@@ -156,7 +156,7 @@ namespace Talrotro.OfficeTools.HotKeyManager
                 _globalMutex = null;
             }
         }
-        #endregion Public Methods and Proprties
+        #endregion Public Methods and Properties
 
         #region Hot Key Manager Description Size and Location
 

@@ -253,7 +253,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
         }
 
         /// <summary>
-        /// Add new hot key to the catergory
+        /// Add new hot key to the category
         /// </summary>
         public HotKey AddNewHotKey(string label, string description, string officeVersion, string procedureName, string parameter, bool execute, bool mutable, string hotKey)
         {

@@ -8,7 +8,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.Model
 {
     /// <remarks>
     /// Provides the entry architectural element mapping to Excel, OneNote, and Outlook. This
-    /// class provides top level defintion of the object hierarchy as namespace and serializable.
+    /// class provides top level definition of the object hierarchy as namespace and serializable.
     /// </remarks>
     [Serializable]
     public class OfficeApplication : IDataErrorInfo

@@ -111,7 +111,7 @@ namespace Talrotro.OfficeTools.HotKeyManager.ViewModels
         /// </summary>
         /// <remarks>
         /// This property can be used to find out if there was a match with the featured keystroke only,
-        /// and this can be used to diasplay HotKeys with no matches.
+        /// and this can be used to display HotKeys with no matches.
         /// </remarks>
         public bool FeaturedMatchedSearch
         {
